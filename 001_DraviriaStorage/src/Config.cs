@@ -61,9 +61,9 @@ namespace Draviria.Storage
 
 			try
 			{
-				string execPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly( ).GetName( ).CodeBase);
 				// Uri converts the file: CodeBase form into a local path.
-				string path = new Uri( execPath + "\\" + exeName ).LocalPath;
+				string execPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly( ).GetName( ).CodeBase).LocalPath);
+				string path = Path.Combine( execPath, exeName );
 				Configuration config = ConfigurationManager.OpenExeConfiguration( path );
 				section = config.GetSection( "appSettings" ) as AppSettingsSection;
 			}

@@ -1,4 +1,3 @@
-using Draviria.Storage.Configuration;
 
 namespace Draviria.Storage.Logging
 {

@@ -14,5 +14,8 @@ namespace Draviria.Storage.Messages
     ERR_MESSAGE_NOT_FOUND_3 = 6147,
     ERR_INVALID_JSON_OBJECT = 6148,
     ERR_REMOTE_SERVICE_1 = 6149,
+    ERR_REMOTE_SERVICE_2 = 6150,
+    ERR_NmslibError = 6151,
+    ERR_CastToJSON = 6152,
   }
 }
