@@ -382,7 +382,7 @@ namespace Draviria.ServerAPI
         {
             get
             {
-                return this.systemName;
+                return this.serialNumber;
             }
         }
 
