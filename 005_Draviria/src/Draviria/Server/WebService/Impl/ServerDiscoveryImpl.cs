@@ -80,7 +80,7 @@ namespace Draviria.Server.WebService.Impl
                 {
                     context.Session[ipAddress] = credentialDict;
                 }
-                LoggerProxy.Instance.WriteParam(trace);
+                LoggerProxy.Instance.WriteParam("trace", trace);
                 
                 ServerDevice s = ServerFactory.CreateServerDeviceEx(sessionId, ipAddress,userName,password);
 
@@ -261,7 +261,7 @@ namespace Draviria.Server.WebService.Impl
 
                 string trace = string.Format("DeviceIP={0} ", ipAddress);
 
-                LoggerProxy.Instance.WriteParam(trace);
+                LoggerProxy.Instance.WriteParam("trace", trace);
                 // GET THE SERVER MANAGER FOR CURRENT USER
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -391,7 +391,7 @@ namespace Draviria.Server.WebService.Impl
 
                 string trace = string.Format("DeviceIP={0} ", ipAddress);
 
-                LoggerProxy.Instance.WriteParam(trace);
+                LoggerProxy.Instance.WriteParam("trace", trace);
                 // GET THE SERVER MANAGER FOR CURRENT USER
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -456,7 +456,7 @@ namespace Draviria.Server.WebService.Impl
 
                 string trace = string.Format("DeviceIP={0} ", ipAddress);
 
-                LoggerProxy.Instance.WriteParam(trace);
+                LoggerProxy.Instance.WriteParam("trace", trace);
                 // GET THE SERVER MANAGER FOR CURRENT USER
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -520,7 +520,7 @@ namespace Draviria.Server.WebService.Impl
 
                 string trace = string.Format("DeviceIP={0} ", ipAddress);
 
-                LoggerProxy.Instance.WriteParam(trace);
+                LoggerProxy.Instance.WriteParam("trace", trace);
                 // GET THE SERVER MANAGER FOR CURRENT USER
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -584,7 +584,7 @@ namespace Draviria.Server.WebService.Impl
 
                 string trace = string.Format("DeviceIP={0} ", ipAddress);
 
-                LoggerProxy.Instance.WriteParam(trace);
+                LoggerProxy.Instance.WriteParam("trace", trace);
                 // GET THE SERVER MANAGER FOR CURRENT USER
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -798,7 +798,7 @@ namespace Draviria.Server.WebService.Impl
 
                 string trace = string.Format("DeviceIP={0} ", ipAddress);
 
-                LoggerProxy.Instance.WriteParam(trace);
+                LoggerProxy.Instance.WriteParam("trace", trace);
                 // GET THE SERVER MANAGER FOR CURRENT USER
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -863,7 +863,7 @@ namespace Draviria.Server.WebService.Impl
 
                 string trace = string.Format("DeviceIP={0} ", ipAddress);
 
-                LoggerProxy.Instance.WriteParam(trace);
+                LoggerProxy.Instance.WriteParam("trace", trace);
                 // GET THE SERVER MANAGER FOR CURRENT USER
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -928,7 +928,7 @@ namespace Draviria.Server.WebService.Impl
 
                 string trace = string.Format("DeviceIP={0} ", ipAddress);
 
-                LoggerProxy.Instance.WriteParam(trace);
+                LoggerProxy.Instance.WriteParam("trace", trace);
                 // GET THE SERVER MANAGER FOR CURRENT USER
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -993,7 +993,7 @@ namespace Draviria.Server.WebService.Impl
 
                 string trace = string.Format("DeviceIP={0} ", ipAddress);
 
-                LoggerProxy.Instance.WriteParam(trace);
+                LoggerProxy.Instance.WriteParam("trace", trace);
                 // GET THE SERVER MANAGER FOR CURRENT USER
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 

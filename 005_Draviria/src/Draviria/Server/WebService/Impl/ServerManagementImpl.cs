@@ -68,7 +68,7 @@ namespace Draviria.Server.WebService.Impl
                 }
                 // Log the paramater data
                 string pdata = string.Format("DeviceIP={0} ", ipAddress);
-                LoggerProxy.Instance.WriteParam(pdata);
+                LoggerProxy.Instance.WriteParam("pdata", pdata);
 
                 // The manager is found by session id alone; the IP address only selects a device
                 // within that session's manager.
@@ -161,7 +161,7 @@ namespace Draviria.Server.WebService.Impl
                 }
                 // Log the paramater data
                 string pdata = string.Format("DeviceIP={0} ", ipAddress);
-                LoggerProxy.Instance.WriteParam(pdata);
+                LoggerProxy.Instance.WriteParam("pdata", pdata);
 
                 ServerManager servManagerObj = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -263,7 +263,7 @@ namespace Draviria.Server.WebService.Impl
                 }
                 // Log the paramater data
                 string pdata = string.Format("DeviceIP={0} ", ipAddress);
-                LoggerProxy.Instance.WriteParam(pdata);
+                LoggerProxy.Instance.WriteParam("pdata", pdata);
 
                 ServerManager servManagerObj = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -339,7 +339,7 @@ namespace Draviria.Server.WebService.Impl
                 }
                 // Log the paramater data
                 string pdata = string.Format("DeviceIP={0} ", ipAddress);
-                LoggerProxy.Instance.WriteParam(pdata);
+                LoggerProxy.Instance.WriteParam("pdata", pdata);
 
                 ServerManager servManagerObj = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -419,7 +419,7 @@ namespace Draviria.Server.WebService.Impl
                 }
                 // Log the paramater data
                 string pdata = string.Format("DeviceIP={0} ", ipAddress);
-                LoggerProxy.Instance.WriteParam(pdata);
+                LoggerProxy.Instance.WriteParam("pdata", pdata);
 
                 ServerManager servManagerObj = ServerFactory.GetInstanceWithGuid(sessionId);
 

@@ -191,34 +191,34 @@ namespace Draviria.Server.WebService.Util
                         case "FRU_BASEBOARD_IPMB":
                             FRUBaseObject baseBoardIpmb = new FRUBaseObject();
                             baseBoardIpmb.DeviceId = counter.ToString();
-                            baseBoardIpmb.Type = FRUType.BaseBoardIpmb;                         
+                            baseBoardIpmb.Type = FRUType.BaseboardIPMB;                         
                             fruInfo.BaseboardIPMBTable.Add(baseBoardIpmb);
                             break;
                         case "FRU_POWER_SUPPLY":
                             FRUBaseObject powerSuply = new FRUBaseObject();
                             powerSuply.DeviceId = counter.ToString();
-                            powerSuply.Type = FRUType.PowerSupply;                           
+                            powerSuply.Type = FRUType.POWER_SUPPLY;                           
                             fruInfo.PowerSupplyTable.Add(powerSuply);
                             break;
                         case "FRU_POWER_CAGE":
                             FRUBaseObject powerCage = new FRUBaseObject();
                             powerCage.DeviceId = counter.ToString();
-                            powerCage.Type = FRUType.PowerCage;                           
+                            powerCage.Type = FRUType.POWER_CAGE;                           
                             fruInfo.PowerCageTable.Add(powerCage);
                             break;
-                        // DIMM records are tagged with FRUType.BaseBoardIpmb, so the Type field
+                        // DIMM records are tagged with FRUType.BaseboardIPMB, so the Type field
                         // alone does not tell them apart from FRU_BASEBOARD_IPMB entries; the DIMM
                         // table they sit in does.
                         case "FRU_DIMM":
                             FRUBaseObject diluse = new FRUBaseObject();
                             diluse.DeviceId = counter.ToString();
-                            diluse.Type = FRUType.BaseBoardIpmb;                            
+                            diluse.Type = FRUType.BaseboardIPMB;                            
                             fruInfo.DIMMTable.Add(diluse);
                             break;
                         case "FRU_HOT_SWAP_BP_CTLR":
                             FRUBaseObject hotSwap = new FRUBaseObject();
                             hotSwap.DeviceId = counter.ToString();
-                            hotSwap.Type = FRUType.HotSwap;                            
+                            hotSwap.Type = FRUType.HOT_SWAP_BP_CTLR;                            
                             fruInfo.HotSwapTable.Add(hotSwap);
                             break;
                         case "FRU_ME":
@@ -230,13 +230,13 @@ namespace Draviria.Server.WebService.Util
                         case "FRU_SYSINFO":
                             FRUBaseObject sysInfo = new FRUBaseObject();
                             sysInfo.DeviceId = counter.ToString();
-                            sysInfo.Type = FRUType.SysInfo;                            
+                            sysInfo.Type = FRUType.SYSINFO;                            
                             fruInfo.SysInfoTable.Add(sysInfo);
                             break;
                         case "FRU_COMPONENT":
                             FRUBaseObject component = new FRUBaseObject();
                             component.DeviceId = counter.ToString();
-                            component.Type = FRUType.Component;                            
+                            component.Type = FRUType.COMPONENT;                            
                             fruInfo.ComponentTable.Add(component);
                             break;
                     }
