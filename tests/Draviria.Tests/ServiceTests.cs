@@ -1,6 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Draviria.Common;
+using Draviria.Server.WebService.Contract;
+using Draviria.Server.WebService.Impl;
+using Draviria.ServerAPI;
+using Draviria.Storage;
+using Draviria.WebServices.Common;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -134,6 +141,64 @@ namespace Draviria.Tests
 
             Assert.Equal(200, Get("GetServerInfo", "192.0.2.11").Status);
             Assert.Contains("ERROR", File.ReadAllText(service.LogFile));
+        }
+
+        [Fact]
+        public void HttpClientReadsRepliesAndTurnsFaultsIntoHiExceptions()
+        {
+            string before = TestLog.Text();
+            string body = new JObject { ["sessionId"] = session, ["ipAddress"] = "192.0.2.11", ["userName"] = "admin", ["password"] = "Adm1n-pass", ["clientId"] = "http" }.ToString(Newtonsoft.Json.Formatting.None);
+            ServerInfo added = Http.HttpPost<ServerInfo>(service.Url(Discovery + "AddServer"), body);
+            Assert.Equal("rack1-node1", added.SystemName);
+
+            List<MemoryInfo> memory = Http.HttpGet<List<MemoryInfo>>(service.Url(Discovery + "GetMemoryInfo?sessionId=" + session + "&ipAddress=192.0.2.11"));
+            Assert.Equal(3, memory.Count);
+            RestResultInfo led = Http.SendHTTPRequest<RestResultInfo>("{\"sessionId\":\"" + session + "\",\"ipAddress\":\"192.0.2.11\",\"isLEDOff\":true}", service.Url(Management + "SetServerLIDDisplay"));
+            Assert.Equal("OK", led.Result);
+
+            var fault = Assert.Throws<HiException>(() => Http.SendHTTPRequest<ServerInfo>("", service.Url(Discovery + "GetServerInfo?sessionId=&ipAddress=192.0.2.11"), false, true));
+            Assert.Equal("The remote service reported an error: The session id is empty or not valid.", fault.Message);
+
+            string log = TestLog.Text().Substring(before.Length);
+            Assert.Contains("\"password\":\"********\"", log);
+            Assert.DoesNotContain("Adm1n-pass", log);
+        }
+    }
+
+    public class InProcessTests
+    {
+        [Fact]
+        public void JsonStringVariantsSerializeTheReplies()
+        {
+            ServerFactory.Initialize(LOGLEVEL.LOG_ALL, Bmcs.NewBasePath());
+            var discovery = new ServerDiscoveryImpl();
+            string session = Guid.NewGuid().ToString();
+            discovery.AddServer(session, "192.0.2.11", "admin", "Adm1n-pass", "in-process");
+
+            Assert.Equal("rack1-node1", (string)JObject.Parse(discovery.GetServerJsonObject(session, "192.0.2.11"))["SystemName"]);
+            Assert.Equal(3, JArray.Parse(discovery.GetMemoryJsonObject(session, "192.0.2.11")).Count);
+            Assert.Equal(2, JArray.Parse(discovery.GetCPUJsonObject(session, "192.0.2.11")).Count);
+            Assert.Equal("PSU1 lost AC input", (string)JArray.Parse(discovery.GetEventLogJsonObject(session, "192.0.2.11"))[1]["EventMessage"]);
+        }
+
+        [Fact]
+        public void InputValidationRules()
+        {
+            Assert.True(InputValidation.IsValidIPAddress("192.0.2.11"));
+            Assert.True(InputValidation.IsValidIPAddress("bmc-1.example.test"));
+            Assert.False(InputValidation.IsValidIPAddress("300.1.2.3"));
+            Assert.False(InputValidation.IsValidIPAddress("192.0.2"));
+            Assert.False(InputValidation.IsValidIPAddress("-bad-.host"));
+            Assert.False(InputValidation.IsValidIPAddress(""));
+
+            Assert.True(InputValidation.IsValidUserID(@"DOMAIN\admin.user@site"));
+            Assert.False(InputValidation.IsValidUserID("two words"));
+            Assert.False(InputValidation.IsValidUserID(""));
+            Assert.True(InputValidation.IsValidPassword("p@ss word!"));
+            Assert.False(InputValidation.IsValidPassword("line\nbreak"));
+            Assert.False(InputValidation.IsValidPassword(new string('x', 129)));
+            Assert.True(InputValidation.IsValidGUID(Guid.NewGuid().ToString()));
+            Assert.False(InputValidation.IsValidGUID("not-a-guid"));
         }
     }
 }

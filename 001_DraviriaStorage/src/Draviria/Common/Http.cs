@@ -126,6 +126,7 @@ namespace Draviria.Common
                             var jsonSerializer = new DataContractJsonSerializer(typeof(T));
 
                             response = jsonSerializer.ReadObject(responseStream);
+                            responseStream.Close();
                             LoggerProxy.Instance.WriteDebug("DataContractJsonSerializer.ReadObject completed.");
                             LoggerProxy.Instance.WriteExit();
                             return (T)response;
@@ -340,6 +341,7 @@ namespace Draviria.Common
                         {
                             var jsonSerializer = new DataContractJsonSerializer(typeof(T));
                             objReturn = jsonSerializer.ReadObject(respStream);
+                            respStream.Close();
                         }
                         LoggerProxy.Instance.WriteDebug("DataContractJsonSerializer.ReadObject completed.");
                     }
@@ -590,6 +592,7 @@ namespace Draviria.Common
                     {
                         var jsonSerializer = new DataContractJsonSerializer(typeof(T));
                         objReturn = jsonSerializer.ReadObject(responseStream);
+                        responseStream.Close();
                         LoggerProxy.Instance.WriteDebug("DataContractJsonSerializer.ReadObject completed.");
                     }
                     catch (Exception ex)
