@@ -3,15 +3,9 @@
 // No network traffic: a connection is a read of the file, a command a write of it.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
-using System.Linq;
-using System.Net;
 using System.Runtime.InteropServices;
-using System.Text;
 using Draviria.HiStor.Interop.Message;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace Draviria.HiStor.Server
 {
