@@ -52,7 +52,11 @@ namespace Draviria.Common
 			{
 				if (writer != null)
 				{
-					writer.Dispose();
+					// At exit the finalizers run in no fixed order; the file's stream closes itself.
+					if (!Environment.HasShutdownStarted)
+					{
+						writer.Dispose();
+					}
 					writer = null;
 				}
 			}
