@@ -89,7 +89,7 @@ namespace Draviria.Tests
             JToken fru = Get("GetFRUInfo", "192.0.2.11").Json;
             Assert.Equal("CHASSIS-KEY-0007", (string)fru["PDBTable"][0]["SerialNumber"]);
             Assert.Equal("5", (string)fru["PowerSupplyTable"][0]["DeviceId"]);
-            Assert.Equal(1, fru["DIMMTable"].Count());
+            Assert.Equal((int)FRUType.DIMM, (int)fru["DIMMTable"].Single()["Type"]);
 
             JToken temperatures = Get("GetTemperatureSensorInfo", "192.0.2.11").Json;
             Assert.Equal(new[] { 46.0, 31.5 }, temperatures.Select(t => (double)t["Reading"]));

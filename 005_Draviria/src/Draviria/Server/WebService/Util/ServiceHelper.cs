@@ -206,13 +206,10 @@ namespace Draviria.Server.WebService.Util
                             powerCage.Type = FRUType.POWER_CAGE;                           
                             fruInfo.PowerCageTable.Add(powerCage);
                             break;
-                        // DIMM records are tagged with FRUType.BaseboardIPMB, so the Type field
-                        // alone does not tell them apart from FRU_BASEBOARD_IPMB entries; the DIMM
-                        // table they sit in does.
                         case "FRU_DIMM":
                             FRUBaseObject diluse = new FRUBaseObject();
                             diluse.DeviceId = counter.ToString();
-                            diluse.Type = FRUType.BaseboardIPMB;                            
+                            diluse.Type = FRUType.DIMM;                            
                             fruInfo.DIMMTable.Add(diluse);
                             break;
                         case "FRU_HOT_SWAP_BP_CTLR":
