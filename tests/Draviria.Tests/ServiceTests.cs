@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Draviria.Common;
 using Draviria.Server.WebService.Contract;
 using Draviria.Server.WebService.Impl;
@@ -155,6 +156,20 @@ namespace Draviria.Tests
             Assert.Equal(3, memory.Count);
             RestResultInfo led = Http.SendHTTPRequest<RestResultInfo>("{\"sessionId\":\"" + session + "\",\"ipAddress\":\"192.0.2.11\",\"isLEDOff\":true}", service.Url(Management + "SetServerLIDDisplay"));
             Assert.Equal("OK", led.Result);
+
+            // Each of the three calls in a row must free its connection (two per host).
+            Func<bool, string> ledBody = off => "{\"sessionId\":\"" + session + "\",\"ipAddress\":\"192.0.2.11\",\"isLEDOff\":" + (off ? "true" : "false") + "}";
+            Func<bool> lidOn = () => (bool)JObject.Parse(File.ReadAllText(Path.Combine(service.BasePath, "bmc", "192.0.2.11.json")))["system"]["lidOn"];
+            var posts = Task.Run(() =>
+            {
+                foreach (bool off in new[] { false, true, false }) Http.HttpPost(service.Url(Management + "SetServerLIDDisplay"), ledBody(off));
+                bool afterVoid = lidOn();
+                foreach (bool off in new[] { true, false, true }) Http.HttpPost2<RestResultInfo>(service.Url(Management + "SetServerLIDDisplay"), ledBody(off));
+                return afterVoid;
+            });
+            Assert.True(posts.Wait(TimeSpan.FromSeconds(30)), "A POST in a row did not return.");
+            Assert.True(posts.Result);
+            Assert.False(lidOn());
 
             var fault = Assert.Throws<HiException>(() => Http.SendHTTPRequest<ServerInfo>("", service.Url(Discovery + "GetServerInfo?sessionId=&ipAddress=192.0.2.11"), false, true));
             Assert.Equal("The remote service reported an error: The session id is empty or not valid.", fault.Message);

@@ -391,13 +391,13 @@ namespace Draviria.Common
                 JsonHelper.ObscureMatchingValues(obscureToken, obscuraPath.ToArray());
                 LoggerProxy.Instance.WriteParam("inputInJson", obscureToken.ToString(Formatting.None));
 
-                // The response stream is not read or closed here. Only the presence of a reply is
+                // The reply is not read. Its stream is closed, and only the presence of a reply is
                 // logged.
                 if (respStream != null)
                 {
                     try
                     {
-                        //no need to return response stream
+                        respStream.Close();
                         LoggerProxy.Instance.WriteDebug("DataContractJsonSerializer.ReadObject completed.");
                     }
                     catch (Exception ex)
@@ -506,6 +506,7 @@ namespace Draviria.Common
                             var jsonSerializer = new DataContractJsonSerializer(typeof(T));
                             objReturn = jsonSerializer.ReadObject(responseStream);
                         }
+                        responseStream.Close();
                             // This debug line runs for every T, including the string case, where
                             // no serializer was used.
                             LoggerProxy.Instance.WriteDebug("DataContractJsonSerializer.ReadObject completed.");
