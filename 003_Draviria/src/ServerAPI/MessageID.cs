@@ -17,5 +17,6 @@ namespace Draviria.ServerAPI
         ERR_CONNECT_SERVER_2 = 0x2009,
         ERR_HISTOR_CALL_2 = 0x200A,
         ERR_INVALID_SESSION_1 = 0x200B,
+        ERR_GET_FRU_INFO = 0x200C,
     }
 }

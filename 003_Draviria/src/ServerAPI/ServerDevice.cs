@@ -193,7 +193,8 @@ namespace Draviria.ServerAPI
         }
 
         /// <summary>
-        /// For each listed sensor type, the returned text is the enum member name spelled exactly.
+        /// For each listed sensor type, the returned text is the enum member name spelled exactly;
+        /// any other type gives its enum name, or its number when it has none.
         /// </summary>
         private string GetSensorTypeToString(SENSOR_TYPE dType)
         {
@@ -325,7 +326,7 @@ namespace Draviria.ServerAPI
                     break;
                 
                 default:
-                    retVal = "FRU_COMPONENT";
+                    retVal = dType.ToString();
                     break;
             }
             return retVal;
@@ -700,7 +701,7 @@ namespace Draviria.ServerAPI
                 }
                 catch (Exception ex)
                 {
-                    LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERR_GetMemoryInfo);
+                    LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERR_GET_FRU_INFO);
                     throw ex;
                 }
                 finally

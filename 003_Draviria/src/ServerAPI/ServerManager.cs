@@ -220,17 +220,19 @@ namespace Draviria.ServerAPI
             LoggerProxy.Instance.WriteParam("idevice", idevice);
             try
             {
-                LoggerProxy.Instance.WriteEnter();
                 // A duplicate address keeps the device already registered. The method still
                 // returns the idevice argument, so the returned object may not be the one stored.
-                if (!serverDeviceDictionary.ContainsKey(ipAddress))
+                lock (serverDeviceDictionary)
                 {
-                    this.serverDeviceDictionary.Add(ipAddress, idevice);
-                }
-                else
-                {
-                    object[] p1 = new object[] { };
-                    LoggerProxy.Instance.WriteDebug("Server Device with ip Address " + ipAddress + " already added to ServerManager.", p1);
+                    if (!serverDeviceDictionary.ContainsKey(ipAddress))
+                    {
+                        this.serverDeviceDictionary.Add(ipAddress, idevice);
+                    }
+                    else
+                    {
+                        object[] p1 = new object[] { };
+                        LoggerProxy.Instance.WriteDebug("Server Device with ip Address " + ipAddress + " already added to ServerManager.", p1);
+                    }
                 }
                 return idevice;
             }
