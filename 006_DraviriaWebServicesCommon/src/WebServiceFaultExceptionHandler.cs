@@ -71,16 +71,16 @@ namespace Draviria.WebServices.Common
                     }
                 }
 
-                // GetString returns null for a missing key, so an unknown msgId yields null here
-                // rather than the generic message.
-                returnMessage = resManager.GetString(msgId.ToString());
+                // GetString returns null for a missing key; an unknown msgId then gets the generic
+                // message, which is found in the resources of the assembly that defines it.
+                returnMessage = resManager.GetString(msgId.ToString()) ?? HiResourceManager.GetString(MessageID.ERR_NmslibError);
             }
             catch
             {
-                // Falls back to the generic message only when something threw; if resManager is
-                // still null this call throws a NullReferenceException out of the catch.
+                // Falls back to the generic message when something threw, such as a resource
+                // catalog that is missing or not one.
                 msgId = MessageID.ERR_NmslibError;
-                returnMessage = resManager.GetString(msgId.ToString());
+                returnMessage = HiResourceManager.GetString(msgId);
             }
             return returnMessage;
         }
@@ -209,7 +209,7 @@ namespace Draviria.WebServices.Common
             {
                 //Construct a contract fault out of the received error code, message and original
                 //exception.
-                webServiceFaultException = new WebServiceFaultException(errorCode, messageID, formatErrorStr("", messageID), ex.GetType().ToString());
+                webServiceFaultException = new WebServiceFaultException(errorCode, messageID, formatErrorStr(ex.Message, messageID), ex.GetType().ToString());
 
                 //Convert to a JSON message
                 faultMessage = WebServiceFaultExceptionHandler.ConvertToJSON<WebServiceFaultException>(webServiceFaultException);

@@ -3,6 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
+using System.ServiceModel;
+using System.ServiceModel.Web;
+using Draviria.Server.WebService.Contract;
 using Draviria.Storage;
 using Draviria.Storage.Messages;
 using Draviria.Storage.SslCertificate;
@@ -46,9 +49,9 @@ namespace Draviria.Tests
             string cipher = HiWebServiceUtil.EncryptPassword("Passw0rd!");
             Assert.NotEqual(cipher, HiWebServiceUtil.EncryptPassword("Passw0rd!"));
             Assert.Equal("Passw0rd!", HiWebServiceUtil.DecryptPassword(cipher));
-            // The refusal's text is looked up in mscorlib's resources (the type of the text given):
-            // on Windows that yields an ArgumentNullException, under Mono the lookup itself throws.
-            Assert.ThrowsAny<Exception>(() => HiWebServiceUtil.EncryptPassword(""));
+            // The refusal's text is not a message of the resources: it gets the generic message.
+            var refused = Assert.Throws<ArgumentNullException>(() => HiWebServiceUtil.EncryptPassword(""));
+            Assert.Equal("An error occurred in the server management service.", refused.ParamName);
         }
 
         [Fact]
@@ -114,6 +117,18 @@ namespace Draviria.Tests
 
             var refused = Assert.Throws<HiException>(() => WebServiceFaultExceptionHandler.ConvertToWebServiceFaultException("null"));
             Assert.Equal((ulong)MessageID.ERR_CastToJSON, refused.Code);
+
+            Assert.Equal("An error occurred in the server management service.", WebServiceFaultExceptionHandler.ConstructErrorMessage(UnknownMessage.NO_TEXT_ANYWHERE));
+
+            // A client channel's scope gives the operation context that a service call has.
+            var channels = new WebChannelFactory<IServerDiscovery>(new WebHttpBinding(), new Uri("http://localhost/"));
+            using (new OperationContextScope((IContextChannel)channels.CreateChannel()))
+            {
+                var fromException = Assert.Throws<FaultException<WebServiceFaultException>>(() => WebServiceFaultExceptionHandler.HandleAndThrowFaultException(
+                    WebOperationContext.Current, new InvalidOperationException("The BMC did not answer."), 6144, "E2401800"));
+                Assert.Equal("The BMC did not answer.", fromException.Detail.ErrorMessage);
+                Assert.Equal(System.Net.HttpStatusCode.InternalServerError, WebOperationContext.Current.OutgoingResponse.StatusCode);
+            }
         }
     }
 }
