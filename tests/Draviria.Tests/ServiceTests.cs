@@ -73,6 +73,10 @@ namespace Draviria.Tests
 
             Assert.Equal(200, service.Call(Discovery + "RemoveServer", new { sessionId = session, ipAddress = "192.0.2.11" }).Status);
             Assert.Equal(new[] { "192.0.2.12" }, service.Call(Discovery + "GetAllServers?sessionId=" + session).Json.Select(s => (string)s["BladeIP"]));
+
+            string newer = Guid.NewGuid().ToString();
+            Assert.Equal(200, service.Call(Discovery + "AddServer", new { sessionId = newer, ipAddress = "192.0.2.11", userName = "admin", password = "Adm1n-pass", clientId = client }).Status);
+            Assert.Equal(newer, (string)service.Call(Discovery + "GetSessionId?clientId=" + client).Json);
         }
 
         [Fact]

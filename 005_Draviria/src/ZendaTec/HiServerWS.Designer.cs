@@ -83,6 +83,12 @@ namespace ZendaTec {
             }
         }
         
+        internal static string ERROR_FRU_NOT_FOUND {
+            get {
+                return ResourceManager.GetString("ERROR_FRU_NOT_FOUND", resourceCulture);
+            }
+        }
+        
         internal static string ERROR_GET_ALL_SERVERS {
             get {
                 return ResourceManager.GetString("ERROR_GET_ALL_SERVERS", resourceCulture);

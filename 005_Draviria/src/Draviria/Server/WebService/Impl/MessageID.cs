@@ -20,10 +20,9 @@ namespace Draviria.Server.WebService.Impl
         ERROR_TEMP_SENSOR_NOT_FOUND = 0xA009,
         ERROR_VOLT_SENSOR_NOT_FOUND = 0xA00A,
         /// <summary>
-        /// Shares 0xA00A with ERROR_VOLT_SENSOR_NOT_FOUND, so the two conditions cannot be told
-        /// apart from the number.
+        /// Numbered after the last code in use, so that it differs from ERROR_VOLT_SENSOR_NOT_FOUND.
         /// </summary>
-        ERROR_FAN_NOT_FOUND = 0xA00A,
+        ERROR_FAN_NOT_FOUND = 0xA018,
         ERROR_SESSIONID_EMPTY = 0xA00B,
         ERROR_SESSIONID_INVALID = 0xA00C,
         ERROR_BOOTOPTION_INVALID = 0xA00D,
@@ -39,6 +38,7 @@ namespace Draviria.Server.WebService.Impl
         ERROR_SERVER_POWER_RECYCLE = 0xA014,
         ERROR_SERVER_FIRMWARE_UPGRADE = 0xA015,
         ERROR_SERVER_ALREADY_POWER_ON = 0xA016,
-        ERROR_SERVER_ALREADY_POWER_OFF = 0xA017
+        ERROR_SERVER_ALREADY_POWER_OFF = 0xA017,
+        ERROR_FRU_NOT_FOUND = 0xA019
     };
 }

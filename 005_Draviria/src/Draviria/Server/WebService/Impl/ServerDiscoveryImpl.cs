@@ -70,15 +70,15 @@ namespace Draviria.Server.WebService.Impl
 
                 if (!string.IsNullOrEmpty(sessionId) && !string.IsNullOrEmpty(clientId))
                 {
-                    _sessionIds.TryAdd(clientId, sessionId);
+                    _sessionIds[clientId] = sessionId;
                 }
                 string trace = string.Format("DeviceIP={0}, UserName={1} ", ipAddress,userName);
                 Dictionary<string, string> credentialDict = new Dictionary<string, string>();
                 credentialDict["UserName"] = userName;
                 credentialDict["Password"] = password;
-                if (context != null)
+                if (HttpContext.Current != null)
                 {
-                    context.Session[ipAddress] = credentialDict;
+                    HttpContext.Current.Session[ipAddress] = credentialDict;
                 }
                 LoggerProxy.Instance.WriteParam("trace", trace);
                 
@@ -823,11 +823,11 @@ namespace Draviria.Server.WebService.Impl
             }
             catch (Exception ex)
             {
-                LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_VOLT_SENSOR_NOT_FOUND);
+                LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_FAN_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_VOLT_SENSOR_NOT_FOUND)),
-                                     (MessageID.ERROR_TEMP_SENSOR_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64((MessageID.ERROR_FAN_NOT_FOUND)),
+                                     (MessageID.ERROR_FAN_NOT_FOUND).ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -888,11 +888,11 @@ namespace Draviria.Server.WebService.Impl
             }
             catch (Exception ex)
             {
-                LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_MEMORY_NOT_FOUND);
+                LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_FRU_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_MEMORY_NOT_FOUND)),
-                                     (MessageID.ERROR_MEMORY_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64((MessageID.ERROR_FRU_NOT_FOUND)),
+                                     (MessageID.ERROR_FRU_NOT_FOUND).ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally

@@ -488,8 +488,8 @@ namespace Draviria.Server.WebService.Impl
             {
                 MessageID msgId;
                 // Every failure in this method, including an invalid boot option, is reported
-                // under the ERROR_SERVER_POWER_RECYCLE code.
-                msgId = MessageID.ERROR_SERVER_POWER_RECYCLE;
+                // under the ERROR_BOOTOPTION_INVALID code.
+                msgId = MessageID.ERROR_BOOTOPTION_INVALID;
 
                 LoggerProxy.Instance.WriteExceptionError(e, msgId);
                 System.Diagnostics.Trace.TraceError(e.Message);
