@@ -80,9 +80,13 @@ namespace Draviria.Storage
           string[] names = assembly.GetManifestResourceNames();
           foreach (string n in names)
           {
-            // The suffix is cut by length, not checked:
+            // Other embedded files are skipped. The suffix is then cut:
             // "Draviria.Storage.Resources.Resource2012.resources" becomes
             // "Draviria.Storage.Resources.Resource2012", the base name ResourceManager expects.
+            if (!n.EndsWith(".resources"))
+            {
+              continue;
+            }
             string resName = n.Substring(0, n.Length - len);
             managers[resName] = new ResourceManager(resName, assembly);
             m_Assemblies[assembly] = managers;

@@ -23,11 +23,7 @@ namespace Draviria.Tests
 
         public ServiceFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            BaseUrl = "http://127.0.0.1:" + port + "/";
+            BaseUrl = "http://127.0.0.1:" + FreePort() + "/";
             LogFile = Path.Combine(BasePath, "logs", "service.log");
 
             string folder = Path.GetDirectoryName(new Uri(typeof(ServiceFixture).Assembly.CodeBase).LocalPath);
@@ -50,6 +46,18 @@ namespace Draviria.Tests
             {
                 throw new InvalidOperationException("The service did not start: " + line + process.StandardError.ReadToEnd());
             }
+        }
+
+        /// <summary>
+        /// A port of this machine where nothing listens.
+        /// </summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         public string Url(string path)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using Draviria.Common;
 using Draviria.Server.WebService.Contract;
@@ -155,6 +156,14 @@ namespace Draviria.Tests
             string body = new JObject { ["sessionId"] = session, ["ipAddress"] = "192.0.2.11", ["userName"] = "admin", ["password"] = "Adm1n-pass", ["clientId"] = "http" }.ToString(Newtonsoft.Json.Formatting.None);
             ServerInfo added = Http.HttpPost<ServerInfo>(service.Url(Discovery + "AddServer"), body);
             Assert.Equal("rack1-node1", added.SystemName);
+            Assert.Equal("rack1-node1", Http.SendHTTPRequest<ServerInfo>(body, service.Url(Discovery + "AddServer")).SystemName);
+            // A reply that is not a number, and no reply at all, give the default value.
+            Assert.Equal(0, Http.HttpPost<int>(service.Url(Discovery + "AddServer"), body));
+            string unreachable = "http://127.0.0.1:" + ServiceFixture.FreePort() + "/";
+            Assert.Equal(0, Http.HttpPost<int>(unreachable + "AddServer", body));
+            Assert.Throws<WebException>(() => Http.HttpGet<List<MemoryInfo>>(unreachable + "GetMemoryInfo"));
+            // An error reply without the service's fault header is a failure too.
+            Assert.Throws<HiException>(() => Http.SendHTTPRequest<RestResultInfo>(body, service.Url("nothing/here")));
 
             List<MemoryInfo> memory = Http.HttpGet<List<MemoryInfo>>(service.Url(Discovery + "GetMemoryInfo?sessionId=" + session + "&ipAddress=192.0.2.11"));
             Assert.Equal(3, memory.Count);
@@ -169,9 +178,11 @@ namespace Draviria.Tests
                 foreach (bool off in new[] { false, true, false }) Http.HttpPost(service.Url(Management + "SetServerLIDDisplay"), ledBody(off));
                 bool afterVoid = lidOn();
                 foreach (bool off in new[] { true, false, true }) Http.HttpPost2<RestResultInfo>(service.Url(Management + "SetServerLIDDisplay"), ledBody(off));
+                foreach (bool off in new[] { true, false, true }) Http.SendHTTPRequest<RestResultInfo>(ledBody(off), service.Url(Management + "SetServerLIDDisplay"), true);
+                for (int i = 0; i < 3; i++) Assert.Throws<System.Runtime.Serialization.SerializationException>(() => Http.HttpGet<int>(service.Url(Discovery + "GetServerInfo?sessionId=" + session + "&ipAddress=192.0.2.11")));
                 return afterVoid;
             });
-            Assert.True(posts.Wait(TimeSpan.FromSeconds(30)), "A POST in a row did not return.");
+            Assert.True(posts.Wait(TimeSpan.FromSeconds(30)), "A call in a row did not return.");
             Assert.True(posts.Result);
             Assert.False(lidOn());
 

@@ -92,8 +92,8 @@ namespace Draviria.Storage.Logging
 			const string sScoRegSubKey = @"SOFTWARE\DRAVIRIA\Draviria Storage Integration Pack for Microsoft Orchestrator 2012";
 			const string sScoRegKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\DRAVIRIA\Draviria Storage Integration Pack for Microsoft Orchestrator 2012";
 			/// <summary>
-			/// Missing settings keys or logger init failures are swallowed here, so Configure still
-			/// marks itself configured.
+			/// Missing settings keys or logger init failures are rethrown, so Configure does not mark
+			/// itself configured and a later call tries again.
 			/// </summary>
 			protected override void InitializeLog(System.Collections.Generic.IDictionary<string, object> settings)
 			{
@@ -117,6 +117,7 @@ namespace Draviria.Storage.Logging
 				catch(Exception e)
 				{
 					string mess = e.Message;
+					throw;
 				}
 			}
 

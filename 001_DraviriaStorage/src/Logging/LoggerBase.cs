@@ -198,7 +198,7 @@ namespace Draviria.Storage.Logging
 
                 CallInfo info = CallStack.GetCallingMethodInfo();
                 hiExMessage = HiResourceManager.GetString(MessageID.ERR_SYSTEM_EXCEPTION_OCCURED_1);
-                Log.ErrorCM(info.ClassName, info.MethodName, 6144, ex.Message);
+                Log.ErrorCM(info.ClassName, info.MethodName, 6144, message);
             }
             // Returns empty for a HiException and the system-exception resource text for anything
             // else.

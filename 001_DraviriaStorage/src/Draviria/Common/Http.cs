@@ -42,12 +42,20 @@ namespace Draviria.Common
         /// <returns>The return struct built by response JSON string</returns>
         public static T SendHTTPRequest<T>(string body, string url, bool returnVoid = false, bool isGet = false)
         {
-            // The body is logged here as given, with no password masking.
+            // The body is logged with its passwords masked, as in the POST helpers.
             LoggerProxy.Instance.WriteEnter();
-            LoggerProxy.Instance.WriteParam("body", body);
+            string obscuredBody = body;
+            if (!string.IsNullOrEmpty(body))
+            {
+                JToken obscureToken = JToken.Parse(body);
+                JsonHelper.ObscureMatchingValues(obscureToken, new[] { "$..password" });
+                obscuredBody = obscureToken.ToString(Formatting.None);
+            }
+            LoggerProxy.Instance.WriteParam("body", obscuredBody);
             LoggerProxy.Instance.WriteParam("url", url);
             LoggerProxy.Instance.WriteParam("returnVoid", returnVoid);
             LoggerProxy.Instance.WriteParam("isGet", isGet);
+            HttpWebResponse webResponse = null;
             try
             {
                 LoggerProxy.Instance.WriteEnter();
@@ -75,7 +83,7 @@ namespace Draviria.Common
                 // GetResponse throws a WebException for most non-success statuses, so those calls
                 // leave through the WebException handler below rather than through the status
                 // check.
-                var webResponse = (HttpWebResponse)req.GetResponse();
+                webResponse = (HttpWebResponse)req.GetResponse();
                 // Only 200 counts as success. Other 2xx replies such as 201 or 204 are reported as
                 // errors with the status code in the message.
                 if (webResponse.StatusCode != HttpStatusCode.OK)
@@ -157,6 +165,7 @@ namespace Draviria.Common
                     // The header collection indexer is case-insensitive here, unlike the explicit
                     // upper-case comparison above.
                     string errorString = ex.Response.Headers["HIJSONFAULT"];
+                    ex.Response.Close();
 
                     if (errorString != null)
                     {
@@ -168,12 +177,9 @@ namespace Draviria.Common
                         ExceptionHelper<HiException, ILogger>.ThrowNewException(LoggerProxy.Instance, MessageID.ERR_REMOTE_SERVICE_2, errorMessage);
                     }
                 }
-                else
-                {
-                    // With no response at all, for example on a timeout or a refused connection,
-                    // only the transport message is reported.
-                    ExceptionHelper<HiException, ILogger>.ThrowNewException(LoggerProxy.Instance, MessageID.ERR_REMOTE_SERVICE_2, ex.Message);
-                }
+                // With no fault header, for example on a timeout, a refused connection or an error
+                // reply of another server, only the transport message is reported.
+                ExceptionHelper<HiException, ILogger>.ThrowNewException(LoggerProxy.Instance, MessageID.ERR_REMOTE_SERVICE_2, ex.Message);
             }
             catch (Exception exp)
             {
@@ -184,6 +190,10 @@ namespace Draviria.Common
                 // The exit is logged on every path. Some paths above also log it before throwing,
                 // so one call can log more than one exit.
                 LoggerProxy.Instance.WriteExit();
+                if (webResponse != null)
+                {
+                    webResponse.Close();
+                }
             }
             return default(T);
         }
@@ -248,8 +258,12 @@ namespace Draviria.Common
                     LoggerProxy.Instance.WriteDebug("Exception type: [{0}], Message: [{1}].", ex.GetType(), ex.Message);
 
                     // Error replies are passed through as ordinary responses, so a caller receives
-                    // the error body as if it were a success body. ex.Response is null when no
-                    // reply arrived at all.
+                    // the error body as if it were a success body. When no reply arrived at all,
+                    // the WebException itself is logged below.
+                    if (ex.Response == null)
+                    {
+                        throw;
+                    }
                     webResponse = (HttpWebResponse)ex.Response;
                 }
 
@@ -348,8 +362,9 @@ namespace Draviria.Common
                     catch (Exception ex)
                     {
                         LoggerProxy.Instance.WriteDebug("Exception from DataContractJsonSerializer.ReadObject. Message: [{0}].", ex.Message);
-                        // Any read failure is caught just below, logged, and turned into a null
-                        // return.
+                        respStream.Close();
+                        // Any read failure is caught just below, logged, and turned into a
+                        // default(T) return.
                         throw ex;
                     }
                 }
@@ -367,8 +382,8 @@ namespace Draviria.Common
                 LoggerProxy.Instance.WriteExit();
             }
             // Any failure, whether during the send or while reading the reply, ends here with
-            // objReturn still null.
-            return (T)objReturn;
+            // objReturn null or not a T, and default(T) is returned.
+            return objReturn is T ? (T)objReturn : default(T);
         }
 
         /// <summary>
@@ -473,6 +488,10 @@ namespace Draviria.Common
                 {
                     LoggerProxy.Instance.WriteDebug("Exception type: [{0}], Message: [{1}].", ex.GetType(), ex.Message);
 
+                    if (ex.Response == null)
+                    {
+                        throw;
+                    }
                     webResponse = (HttpWebResponse)ex.Response;
                 }
 
@@ -514,6 +533,7 @@ namespace Draviria.Common
                     catch (Exception ex)
                     {
                         LoggerProxy.Instance.WriteDebug("Exception from DataContractJsonSerializer.ReadObject. Message: [{0}].", ex.Message);
+                        responseStream.Close();
                         throw ex;
                     }
                 }
@@ -531,7 +551,7 @@ namespace Draviria.Common
                 LoggerProxy.Instance.WriteExit();
             }
 
-            return (T)objReturn;
+            return objReturn is T ? (T)objReturn : default(T);
         }
 
         /// <summary>
@@ -572,7 +592,11 @@ namespace Draviria.Common
                     LoggerProxy.Instance.WriteDebug("Exception type: [{0}], Message: [{1}].", ex.GetType(), ex.Message);
 
                     // An error reply is deserialized as T like a success reply, so T must tolerate
-                    // the service's error body.
+                    // the service's error body. With no reply at all the WebException is rethrown.
+                    if (ex.Response == null)
+                    {
+                        throw;
+                    }
                     webResponse = (HttpWebResponse)ex.Response;
                 }
 
@@ -599,6 +623,7 @@ namespace Draviria.Common
                     catch (Exception ex)
                     {
                         LoggerProxy.Instance.WriteDebug("Exception from DataContractJsonSerializer.ReadObject. Message: [{0}].", ex.Message);
+                        responseStream.Close();
                         throw ex;
                     }
                 }
