@@ -68,8 +68,6 @@ namespace Draviria.Storage
 
             if (method != null)
             {
-                string sMethod = method.ToString();
-
                 if( method.DeclaringType != null )
                 {
                     string currentNamespace = method.DeclaringType.FullName;
@@ -77,7 +75,7 @@ namespace Draviria.Storage
 					currentClass = currentNamespace.Split('.')[currentNamespace.Split('.').Length - 1];
 					currentMethodName = method.Name;
 					// Assembly full name begins with its simple name before the first comma.
-					assemblyName = method.Module.Assembly.FullName.Split(',').GetValue(0) as string;
+					assemblyName = method.Module.Assembly.FullName.Split(',')[0];
 					info = new CallInfo(assemblyName, currentClass, currentMethodName, method);
                 }
             }

@@ -27,9 +27,9 @@ namespace Draviria.Storage
             {
                 HiException hiException = ex as HiException;
 
-                string msgID = (Config.Instance).Logger.GetErrorMessageID(hiException.Code);
+                string msgID = Config.Instance.Logger.GetErrorMessageID(hiException.Code);
 
-				(Config.Instance).Logger.WriteHandledError(msgID, hiException.Message, CallStack.GetCallingMethodInfo());
+				Config.Instance.Logger.WriteHandledError(msgID, hiException.Message, CallStack.GetCallingMethodInfo());
             }
             else
             {
@@ -47,7 +47,7 @@ namespace Draviria.Storage
 			if( ex is HiException )
 			{
 				HiException hiException = ex as HiException;
-				(Config.Instance).Logger.WriteHandledError( hiException.MessageCode, hiException.Message, CallStack.GetCallingMethodInfo( ) );
+				Config.Instance.Logger.WriteHandledError( hiException.MessageCode, hiException.Message, CallStack.GetCallingMethodInfo( ) );
 			}
 			else
 			{
@@ -80,7 +80,7 @@ namespace Draviria.Storage
 		{
 			CallInfo methodInfo = CallStack.GetCallingMethodInfo();
 
-			(Config.Instance).Logger.WriteError<T>(methodInfo, id, args);
+			Config.Instance.Logger.WriteError<T>(methodInfo, id, args);
 
 			HiException hiException = HiExceptionHelper.MakeException<T>( id, args );
 
@@ -90,9 +90,9 @@ namespace Draviria.Storage
 		private void LogSystemException(string message)
 		{
 			// Message enum converted to its numeric value for use as the error ID.
-			string strErrorID = Convert.ChangeType((Messages.MessageID.ERR_SYSTEM_EXCEPTION_OCCURED_1), typeof(System.UInt64)).ToString();
+			string strErrorID = Convert.ChangeType(Messages.MessageID.ERR_SYSTEM_EXCEPTION_OCCURED_1, typeof(UInt64)).ToString();
 			string msg = string.Format("{0} {1}", HiResourceManager.GetString(Messages.MessageID.ERR_SYSTEM_EXCEPTION_OCCURED_1), message);
-			(Config.Instance).Logger.WriteHandledError(strErrorID, msg, CallStack.GetMethodInfo(3));
+			Config.Instance.Logger.WriteHandledError(strErrorID, msg, CallStack.GetMethodInfo(3));
 		}
 	}
 }

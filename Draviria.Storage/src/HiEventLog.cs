@@ -28,9 +28,9 @@ namespace Draviria.Storage
 		/// <summary>
 		/// Writes under the source given to the constructor.
 		/// </summary>
-		public void WriteEntry( string messsage, EventLogEntryType type, int eventId )
+		public void WriteEntry( string message, EventLogEntryType type, int eventId )
 		{
-			EventLog.WriteEntry( source, messsage, type, eventId );
+			EventLog.WriteEntry( source, message, type, eventId );
 		}
 	}
 }

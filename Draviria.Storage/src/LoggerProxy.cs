@@ -184,8 +184,7 @@ namespace Draviria.Storage
       {
         return string.Empty;
       }
-      string messageID = injectedLogger.WriteException(ex);
-      return messageID;
+      return injectedLogger.WriteException(ex);
     }
 
     public string WriteExceptionError<T>(CallInfo info, Exception ex, T messageID, params Object[] inputParams)

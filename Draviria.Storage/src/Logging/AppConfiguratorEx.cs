@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Draviria.Common;
 using Draviria.Storage;
 
@@ -15,7 +14,7 @@ namespace Draviria.Storage.Logging
 		private static string logDirectory = string.Empty;
 		private static string logFilePath = string.Empty;
 
-		public static int winrmPort = 5985;
+		public static int winrmPort = AppConstantEx.WinRMPort;
 
 		public static void Configure(string strLogDir, string strLogFile, string strLogLevel, string strModuleName)
 		{
@@ -69,11 +68,6 @@ namespace Draviria.Storage.Logging
 				Config.Instance = new Config(logger);
 				m_bConfigured = true;
 
-				var taskCurrentUserName = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
-				var userName = System.Environment.UserName;
-
-				var asm = Assembly.GetExecutingAssembly( );
-
 				logger.WriteDebug("ProcessExecutable: [{0}].", System.Diagnostics.Process.GetCurrentProcess( ).ProcessName);
 				logger.WriteDebug("CurrentDirectory: [{0}].", System.IO.Directory.GetCurrentDirectory( ));
 				logger.WriteDebug("logDirectory: [{0}].", strLogDir);
@@ -97,7 +91,7 @@ namespace Draviria.Storage.Logging
 			/// </summary>
 			protected override void InitializeLog(System.Collections.Generic.IDictionary<string, object> settings)
 			{
-				ApplicationID = "24";
+				ApplicationID = AppConstantEx.ApplicationID;
 
 				try
 				{
@@ -114,9 +108,8 @@ namespace Draviria.Storage.Logging
 						System.IO.Directory.CreateDirectory(logDir);
 					}
 				}
-				catch(Exception e)
+				catch(Exception)
 				{
-					string mess = e.Message;
 					throw;
 				}
 			}

@@ -198,7 +198,7 @@ namespace Draviria.Storage.Logging
 
                 CallInfo info = CallStack.GetCallingMethodInfo();
                 hiExMessage = HiResourceManager.GetString(MessageID.ERR_SYSTEM_EXCEPTION_OCCURED_1);
-                Log.ErrorCM(info.ClassName, info.MethodName, 6144, message);
+                Log.ErrorCM(info.ClassName, info.MethodName, (int)MessageID.ERR_SYSTEM_EXCEPTION_OCCURED_1, message);
             }
             // Returns empty for a HiException and the system-exception resource text for anything
             // else.
@@ -350,9 +350,8 @@ namespace Draviria.Storage.Logging
                 }
                 Log.Debug3CM(info.ClassName, info.MethodName, message, replacedInputparams);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string h= e.Message ;
             }
         }
 

@@ -33,7 +33,6 @@ namespace Draviria.Storage.SslCertificate
       this.name = name;
       this.filePath = filePath;
       this.length = length;
-      this.subject = subject;
     }
 
     SelfSignedSslCertificate()
@@ -82,7 +81,6 @@ namespace Draviria.Storage.SslCertificate
       LoggerProxy.Instance.WriteParam("certificateFilePath", certificateFilePath);
 
       string thumbPrint = string.Empty, subject = string.Empty;
-      string script = string.Empty;
       string mode = string.Empty, lastWritetime = string.Empty, name = string.Empty;
       Int64 length = 0;
 
@@ -114,8 +112,7 @@ namespace Draviria.Storage.SslCertificate
 
         // Create another PowerShell instance for exporting the certificate.
         powerShell = PowerShell.Create();
-        script = Export_Certificate;
-        powerShell.AddScript(script);
+        powerShell.AddScript(Export_Certificate);
         powerShell.AddArgument(thumbPrint);
         powerShell.AddArgument(certificateFilePath);
         PSOutput = powerShell.Invoke();
