@@ -26,8 +26,7 @@ namespace Draviria.Common
         /// </summary>
         public static unsafe String FailureReason(IHiStorErrorDetails* errorDetails)
         {
-            String retVal = String.Empty;
-            return retVal;
+            return String.Empty;
         }
     }
 }

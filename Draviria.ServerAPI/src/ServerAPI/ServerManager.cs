@@ -28,8 +28,7 @@ namespace Draviria.ServerAPI
         {
             identifier = guid;            
             this.serverDeviceDictionary = new Dictionary<String, ServerDevice>();
-            DateTime start = DateTime.Now;
-            startTime = start;
+            startTime = DateTime.Now;
         }
 
         public ServerManager()
@@ -37,8 +36,7 @@ namespace Draviria.ServerAPI
             // With no GUID supplied, each manager gets a fresh identifier.
             identifier = Guid.NewGuid();
             serverDeviceDictionary = new Dictionary<String, ServerDevice>();
-            DateTime start = DateTime.Now;
-            startTime = start;
+            startTime = DateTime.Now;
         }
 
         #endregion
@@ -64,8 +62,7 @@ namespace Draviria.ServerAPI
             {
                 if (serverDeviceDictionary != null)
                 {
-                    object[] p1 = new object[] {  };
-                    LoggerProxy.Instance.WriteDebug("Deleting ServerDeviceDictionary", p1);
+                    LoggerProxy.Instance.WriteDebug("Deleting ServerDeviceDictionary");
 
                     foreach (KeyValuePair<String, ServerDevice> pair in serverDeviceDictionary)
                     {
@@ -119,10 +116,8 @@ namespace Draviria.ServerAPI
         {
             LoggerProxy.Instance.WriteEnter();
             //Set Current time as startTime, this serves as the session start for the server.
-            DateTime today = DateTime.Now;
-            this.startTime = today;
-            Object[] p1 = new Object[] { this.startTime };
-            LoggerProxy.Instance.WriteDebug("startTime: [{0}].", p1);
+            this.startTime = DateTime.Now;
+            LoggerProxy.Instance.WriteDebug("startTime: [{0}].", this.startTime);
             LoggerProxy.Instance.WriteExit();
         }
 
@@ -184,7 +179,6 @@ namespace Draviria.ServerAPI
             ServerDevice device = null;
             LoggerProxy.Instance.WriteEnter();
             LoggerProxy.Instance.WriteParam("ipAddress", ipAddress);
-            device = null;
 
             try
             {
@@ -194,8 +188,7 @@ namespace Draviria.ServerAPI
                 {
                   if (!serverDeviceDictionary.TryGetValue(ipAddress, out device))
                   {
-                    object[] p1 = new object[] { };
-                    ExceptionHelper<HiException, ILogger>.ThrowNewException(LoggerProxy.Instance, MessageID.ERR_SERVER_NOT_FOUND, p1);
+                    ExceptionHelper<HiException, ILogger>.ThrowNewException(LoggerProxy.Instance, MessageID.ERR_SERVER_NOT_FOUND);
                   }
                 }
             }
@@ -230,8 +223,7 @@ namespace Draviria.ServerAPI
                     }
                     else
                     {
-                        object[] p1 = new object[] { };
-                        LoggerProxy.Instance.WriteDebug("Server Device with ip Address " + ipAddress + " already added to ServerManager.", p1);
+                        LoggerProxy.Instance.WriteDebug("Server Device with ip Address " + ipAddress + " already added to ServerManager.");
                     }
                 }
                 return idevice;
@@ -260,8 +252,7 @@ namespace Draviria.ServerAPI
                     // An unknown address is ignored, and nothing is logged or thrown.
                     if (serverDeviceDictionary.ContainsKey(ipAddress))
                     {
-                        object[] p1 = new Object[] { };
-                        LoggerProxy.Instance.WriteDebug("Number of members in serverDeviceDictionary: " + serverDeviceDictionary.Count, p1);
+                        LoggerProxy.Instance.WriteDebug("Number of members in serverDeviceDictionary: " + serverDeviceDictionary.Count);
 
                         if (serverDeviceDictionary.TryGetValue(ipAddress, out device))
                         {
@@ -271,12 +262,11 @@ namespace Draviria.ServerAPI
 
                             serverDeviceDictionary.Remove(ipAddress);
 
-                            object[] p2 = new object[] {  };
-                            LoggerProxy.Instance.WriteDebug("Number of members in serverDeviceDictionary after delete: " + serverDeviceDictionary.Count, p2);
+                            LoggerProxy.Instance.WriteDebug("Number of members in serverDeviceDictionary after delete: " + serverDeviceDictionary.Count);
                         }
                         else
                         {
-                            throw (new Exception("Server device not found."));
+                            throw new Exception("Server device not found.");
                         }
 
                     }
@@ -309,16 +299,14 @@ namespace Draviria.ServerAPI
                     {
                         // The hash code tells device instances apart in the log without relying on
                         // their ToString output.
-                        object[] p1 = new object[] { pair.Key, pair.Value.GetHashCode() };
-                        LoggerProxy.Instance.WriteDebug("IPAddress: [{0}], Server device object: [{1}].", p1);
+                        LoggerProxy.Instance.WriteDebug("IPAddress: [{0}], Server device object: [{1}].", pair.Key, pair.Value.GetHashCode());
                     }
                 }
             }
             catch (Exception e)
             {
                 // The dump never throws. Only the exception message is logged.
-                object[] p1 = new Object[] { e.Message };
-                LoggerProxy.Instance.WriteDebug("Exception: [{0}].", p1);
+                LoggerProxy.Instance.WriteDebug("Exception: [{0}].", e.Message);
             }
             finally
             {
