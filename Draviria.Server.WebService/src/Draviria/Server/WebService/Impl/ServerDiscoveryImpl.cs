@@ -87,12 +87,12 @@ namespace Draviria.Server.WebService.Impl
                 if (s == null)
                 {
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
-                    throw new Exception((MessageID.ERROR_SERVER_NOT_FOUND).ToString());
+                    throw new Exception(MessageID.ERROR_SERVER_NOT_FOUND.ToString());
                 }
                 serverInfo = ServiceHelper.GetServerInfo(s,ipAddress,sessionId);
                 if (serverInfo == null)
                 {
-                    var error = (MessageID.ERROR_SERVER_NOT_FOUND).ToString();
+                    var error = MessageID.ERROR_SERVER_NOT_FOUND.ToString();
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
                     throw new Exception(error);
                 }
@@ -100,10 +100,10 @@ namespace Draviria.Server.WebService.Impl
                 serverInfo.SessionId = sessionId;
 
                 // GET THE MODEL INFORMATION FROM THE SNMP
-                ServerSNMPNode n1 = s.GetSingleSNMPNode(QUANTA_SVR_OID);
-                if (n1 != null)
+                ServerSNMPNode modelNode = s.GetSingleSNMPNode(QUANTA_SVR_OID);
+                if (modelNode != null)
                 {
-                    serverInfo.Model = n1.SNMPVal;
+                    serverInfo.Model = modelNode.SNMPVal;
                 }
             }
             catch (Exception ex)
@@ -111,8 +111,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_SERVER_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_SERVER_NOT_FOUND)),
-                                     (MessageID.ERROR_SERVER_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_SERVER_NOT_FOUND),
+                                     MessageID.ERROR_SERVER_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -144,8 +144,6 @@ namespace Draviria.Server.WebService.Impl
                     throw new ApplicationException(error);
                 }
 
-                string trace = string.Format("DeviceIP={0}, sessionId={1} ", ipAddress, sessionId);
-
                 // GET THE INSTANCE BASE ON GUID
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -162,8 +160,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_SERVER_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_SERVER_NOT_FOUND)),
-                                     (MessageID.ERROR_SERVER_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_SERVER_NOT_FOUND),
+                                     MessageID.ERROR_SERVER_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -200,8 +198,6 @@ namespace Draviria.Server.WebService.Impl
                     throw new ApplicationException(error);
                 }
 
-                string trace = string.Format("StartIP={0}, endIP={1}, sessionId={2} ", statrIpAddress, endIpAddress, sessionId);
-
                 // GET THE SERVER MANAGER FOR CURRENT USER
                 ServerManager sv = ServerFactory.GetInstanceWithGuid(sessionId);
 
@@ -224,8 +220,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_SERVER_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_SERVER_NOT_FOUND)),
-                                     (MessageID.ERROR_SERVER_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_SERVER_NOT_FOUND),
+                                     MessageID.ERROR_SERVER_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -276,23 +272,23 @@ namespace Draviria.Server.WebService.Impl
                 if (s == null)
                 {
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
-                    throw new Exception((MessageID.ERROR_SERVER_NOT_FOUND).ToString());
+                    throw new Exception(MessageID.ERROR_SERVER_NOT_FOUND.ToString());
                 }
 
                 //Create the serverInfo from ServerDevice.
                 serverInfo = ServiceHelper.GetServerInfo(s,ipAddress,sessionId);
                 if (serverInfo == null)
                 {
-                    var error = (MessageID.ERROR_SERVER_NOT_FOUND).ToString();
+                    var error = MessageID.ERROR_SERVER_NOT_FOUND.ToString();
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
                     throw new Exception(error);
                 }
 
                 // GET THE MODEL INFORMATION FROM THE SNMP
-                ServerSNMPNode n1 = s.GetSingleSNMPNode(QUANTA_SVR_OID);
-                if (n1 != null)
+                ServerSNMPNode modelNode = s.GetSingleSNMPNode(QUANTA_SVR_OID);
+                if (modelNode != null)
                 {
-                    serverInfo.Model = n1.SNMPVal;
+                    serverInfo.Model = modelNode.SNMPVal;
                 }
             }
             catch (Exception ex)
@@ -300,8 +296,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_SERVER_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_SERVER_NOT_FOUND)),
-                                     (MessageID.ERROR_SERVER_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_SERVER_NOT_FOUND),
+                                     MessageID.ERROR_SERVER_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -337,11 +333,9 @@ namespace Draviria.Server.WebService.Impl
                     throw new ApplicationException(error);
                 }
 
-                string trace = string.Format("DeviceIP={0} ", ipAddress);
-
                 serverInfo = GetServerInfo(sessionId, ipAddress);
 
-                // SERIARIZE THE SERVERINFO OBJECT TO JSON.
+                // SERIALIZE THE SERVERINFO OBJECT TO JSON.
                 var serializer = new DataContractJsonSerializer(serverInfo.GetType());
 
                 var stream = new MemoryStream();
@@ -354,8 +348,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_SERVER_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_SERVER_NOT_FOUND)),
-                                     (MessageID.ERROR_SERVER_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_SERVER_NOT_FOUND),
+                                     MessageID.ERROR_SERVER_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -406,7 +400,7 @@ namespace Draviria.Server.WebService.Impl
                 if (s == null)
                 {
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
-                    throw new Exception((MessageID.ERROR_SERVER_NOT_FOUND).ToString());
+                    throw new Exception(MessageID.ERROR_SERVER_NOT_FOUND.ToString());
                 }
 
                 //Get the memories
@@ -419,8 +413,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_MEMORY_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_MEMORY_NOT_FOUND)),
-                                     (MessageID.ERROR_MEMORY_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_MEMORY_NOT_FOUND),
+                                     MessageID.ERROR_MEMORY_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -471,7 +465,7 @@ namespace Draviria.Server.WebService.Impl
                 if (s == null)
                 {
                     LoggerProxy.Instance.WriteError( MessageID.ERROR_SERVER_NOT_FOUND);
-                    throw new Exception((MessageID.ERROR_SERVER_NOT_FOUND).ToString());
+                    throw new Exception(MessageID.ERROR_SERVER_NOT_FOUND.ToString());
                 }
 
                 // GET CPU INFORMATION FROM SERVER DEVICE.
@@ -483,8 +477,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_CPU_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_CPU_NOT_FOUND)),
-                                     (MessageID.ERROR_CPU_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_CPU_NOT_FOUND),
+                                     MessageID.ERROR_CPU_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -535,7 +529,7 @@ namespace Draviria.Server.WebService.Impl
                 if (s == null)
                 {
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
-                    throw new Exception((MessageID.ERROR_SERVER_NOT_FOUND).ToString());
+                    throw new Exception(MessageID.ERROR_SERVER_NOT_FOUND.ToString());
                 }
 
                 // GET EVENTLOG INFORMATION FROM SERVER DEVICE.
@@ -547,8 +541,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_EVENTLOG_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_EVENTLOG_NOT_FOUND)),
-                                     (MessageID.ERROR_EVENTLOG_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_EVENTLOG_NOT_FOUND),
+                                     MessageID.ERROR_EVENTLOG_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -599,7 +593,7 @@ namespace Draviria.Server.WebService.Impl
                 if (s == null)
                 {
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
-                    throw new Exception((MessageID.ERROR_SERVER_NOT_FOUND).ToString());
+                    throw new Exception(MessageID.ERROR_SERVER_NOT_FOUND.ToString());
                 }
 
                 // GET BLADE INFORMATION FROM SERVER DEVICE.
@@ -611,8 +605,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_BLADE_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_BLADE_NOT_FOUND)),
-                                     (MessageID.ERROR_BLADE_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_BLADE_NOT_FOUND),
+                                     MessageID.ERROR_BLADE_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -649,7 +643,7 @@ namespace Draviria.Server.WebService.Impl
                 }
 
                 List<MemoryInfo> memInfoList = GetMemoryInfo(sessionId, ipAddress);
-                // SERIARIZE THE MEMORYINFO LIST OBJECT TO JSON.
+                // SERIALIZE THE MEMORYINFO LIST OBJECT TO JSON.
                 var serializer = new DataContractJsonSerializer(memInfoList.GetType());
 
                 var stream = new MemoryStream();
@@ -662,8 +656,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_MEMORY_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_MEMORY_NOT_FOUND)),
-                                     (MessageID.ERROR_MEMORY_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_MEMORY_NOT_FOUND),
+                                     MessageID.ERROR_MEMORY_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -699,7 +693,7 @@ namespace Draviria.Server.WebService.Impl
                 }
 
                 List<CPUInfo> cpuInfo = GetCPUInfo(sessionId, ipAddress);
-                // SERIARIZE THE CPUInfo LIST OBJECT TO JSON.
+                // SERIALIZE THE CPUInfo LIST OBJECT TO JSON.
                 var serializer = new DataContractJsonSerializer(cpuInfo.GetType());
 
                 var stream = new MemoryStream();
@@ -712,8 +706,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_CPU_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_CPU_NOT_FOUND)),
-                                     (MessageID.ERROR_CPU_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_CPU_NOT_FOUND),
+                                     MessageID.ERROR_CPU_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -748,7 +742,7 @@ namespace Draviria.Server.WebService.Impl
                 }
 
                 List<EventLogInfo> eventLogInfo = GetEventLogInfo(sessionId, ipAddress);
-                // SERIARIZE THE EVENTLOG LIST OBJECT TO JSON.
+                // SERIALIZE THE EVENTLOG LIST OBJECT TO JSON.
                 var serializer = new DataContractJsonSerializer(eventLogInfo.GetType());
 
                 var stream = new MemoryStream();
@@ -761,8 +755,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_EVENTLOG_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_EVENTLOG_NOT_FOUND)),
-                                     (MessageID.ERROR_EVENTLOG_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_EVENTLOG_NOT_FOUND),
+                                     MessageID.ERROR_EVENTLOG_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -813,7 +807,7 @@ namespace Draviria.Server.WebService.Impl
                 if (s == null)
                 {
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
-                    throw new Exception((MessageID.ERROR_SERVER_NOT_FOUND).ToString());
+                    throw new Exception(MessageID.ERROR_SERVER_NOT_FOUND.ToString());
                 }
 
                 //Get the fanInfo
@@ -826,8 +820,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_FAN_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_FAN_NOT_FOUND)),
-                                     (MessageID.ERROR_FAN_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_FAN_NOT_FOUND),
+                                     MessageID.ERROR_FAN_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -878,21 +872,21 @@ namespace Draviria.Server.WebService.Impl
                 if (s == null)
                 {
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
-                    throw new Exception((MessageID.ERROR_SERVER_NOT_FOUND).ToString());
+                    throw new Exception(MessageID.ERROR_SERVER_NOT_FOUND.ToString());
                 }
 
                 //Get the FRU list
-                var mem = s.FRUList;
+                var fru = s.FRUList;
                 //Create the FRU information from IList<FruInfo> of ServerDevice.
-                param = ServiceHelper.GetFRUInfo(mem, ipAddress);
+                param = ServiceHelper.GetFRUInfo(fru, ipAddress);
             }
             catch (Exception ex)
             {
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_FRU_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_FRU_NOT_FOUND)),
-                                     (MessageID.ERROR_FRU_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_FRU_NOT_FOUND),
+                                     MessageID.ERROR_FRU_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -943,7 +937,7 @@ namespace Draviria.Server.WebService.Impl
                 if (s == null)
                 {
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
-                    throw new Exception((MessageID.ERROR_SERVER_NOT_FOUND).ToString());
+                    throw new Exception(MessageID.ERROR_SERVER_NOT_FOUND.ToString());
                 }
 
                 //Get the temperature sensor
@@ -956,8 +950,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_TEMP_SENSOR_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_TEMP_SENSOR_NOT_FOUND)),
-                                     (MessageID.ERROR_TEMP_SENSOR_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_TEMP_SENSOR_NOT_FOUND),
+                                     MessageID.ERROR_TEMP_SENSOR_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -1008,7 +1002,7 @@ namespace Draviria.Server.WebService.Impl
                 if (s == null)
                 {
                     LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
-                    throw new Exception((MessageID.ERROR_SERVER_NOT_FOUND).ToString());
+                    throw new Exception(MessageID.ERROR_SERVER_NOT_FOUND.ToString());
                 }
 
                 //Get the voltage sensor
@@ -1021,8 +1015,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_VOLT_SENSOR_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_VOLT_SENSOR_NOT_FOUND)),
-                                     (MessageID.ERROR_VOLT_SENSOR_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_VOLT_SENSOR_NOT_FOUND),
+                                     MessageID.ERROR_VOLT_SENSOR_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally
@@ -1080,7 +1074,7 @@ namespace Draviria.Server.WebService.Impl
                     var serverInfo = ServiceHelper.GetServerInfo(device, device.Ipv4Address, sessionId);
                     if (serverInfo == null)
                     {
-                        var error = (MessageID.ERROR_SERVER_NOT_FOUND).ToString();
+                        var error = MessageID.ERROR_SERVER_NOT_FOUND.ToString();
                         LoggerProxy.Instance.WriteError(MessageID.ERROR_SERVER_NOT_FOUND);
                         throw new Exception(error);
                     }
@@ -1092,8 +1086,8 @@ namespace Draviria.Server.WebService.Impl
                 LoggerProxy.Instance.WriteExceptionError(ex, MessageID.ERROR_SERVER_NOT_FOUND);
                 Trace.TraceError(ex.Message);
                 WebServiceFaultExceptionHandler.HandleAndThrowFaultException(WebOperationContext.Current,
-                                     Convert.ToUInt64((MessageID.ERROR_SERVER_NOT_FOUND)),
-                                     (MessageID.ERROR_SERVER_NOT_FOUND).ToString(),
+                                     Convert.ToUInt64(MessageID.ERROR_SERVER_NOT_FOUND),
+                                     MessageID.ERROR_SERVER_NOT_FOUND.ToString(),
                                      ex.Message, ex.GetType().ToString());
             }
             finally

@@ -184,7 +184,7 @@ namespace Draviria.Server.WebService.Impl
                 string pstatus = serverDeviceObj.GetPowerStatus();
                 // Any status text containing "off" in any case counts as off; every other value,
                 // including an unrecognised one, counts as on.
-                bool isOff = pstatus.ToLower().Contains("off") ? true : false;
+                bool isOff = pstatus.ToLower().Contains("off");
                 // Turns server power OFF/ON
                 if (isPowerOff)
                 {

@@ -150,7 +150,7 @@ namespace Draviria.Server.WebService.Util
                             fruInfo.ChassisTable.Add(chassisInfo);
                             break;
                         case "FRU_BASEBOARD":
-                            FRUBaseboard baseBoardChassis = new FRUBaseboard
+                            FRUBaseboard baseboard = new FRUBaseboard
                             {
                                 Type = FRUType.Baseboard,
                                 ProductName = serFru.ProductName,
@@ -160,10 +160,10 @@ namespace Draviria.Server.WebService.Util
                                 SerialNumber = serFru.SerialNumber,
                                 PartNumber = serFru.PartNumber,
                             };
-                            fruInfo.BaseboardTable.Add(baseBoardChassis);
+                            fruInfo.BaseboardTable.Add(baseboard);
                             break;
                         case "FRU_PDB":
-                            FRUPDB pdbChassis = new FRUPDB
+                            FRUPDB pdb = new FRUPDB
                             {
                                 Type = FRUType.PDB,
                                 ProductName = serFru.ProductName,
@@ -173,7 +173,7 @@ namespace Draviria.Server.WebService.Util
                                 SerialNumber = serFru.SerialNumber,
                                 PartNumber = serFru.PartNumber,
                             };
-                            fruInfo.PDBTable.Add(pdbChassis);
+                            fruInfo.PDBTable.Add(pdb);
                             break;                        
                         case "FRU_PRODUCT":
                             FRUProduct fruProduct = new FRUProduct
@@ -195,10 +195,10 @@ namespace Draviria.Server.WebService.Util
                             fruInfo.BaseboardIPMBTable.Add(baseBoardIpmb);
                             break;
                         case "FRU_POWER_SUPPLY":
-                            FRUBaseObject powerSuply = new FRUBaseObject();
-                            powerSuply.DeviceId = counter.ToString();
-                            powerSuply.Type = FRUType.POWER_SUPPLY;                           
-                            fruInfo.PowerSupplyTable.Add(powerSuply);
+                            FRUBaseObject powerSupply = new FRUBaseObject();
+                            powerSupply.DeviceId = counter.ToString();
+                            powerSupply.Type = FRUType.POWER_SUPPLY;                           
+                            fruInfo.PowerSupplyTable.Add(powerSupply);
                             break;
                         case "FRU_POWER_CAGE":
                             FRUBaseObject powerCage = new FRUBaseObject();
@@ -207,10 +207,10 @@ namespace Draviria.Server.WebService.Util
                             fruInfo.PowerCageTable.Add(powerCage);
                             break;
                         case "FRU_DIMM":
-                            FRUBaseObject diluse = new FRUBaseObject();
-                            diluse.DeviceId = counter.ToString();
-                            diluse.Type = FRUType.DIMM;                            
-                            fruInfo.DIMMTable.Add(diluse);
+                            FRUBaseObject dimm = new FRUBaseObject();
+                            dimm.DeviceId = counter.ToString();
+                            dimm.Type = FRUType.DIMM;                            
+                            fruInfo.DIMMTable.Add(dimm);
                             break;
                         case "FRU_HOT_SWAP_BP_CTLR":
                             FRUBaseObject hotSwap = new FRUBaseObject();
@@ -446,8 +446,8 @@ namespace Draviria.Server.WebService.Util
         {
             if (!ServerFactory.IsInitialized())
             {
-                string BASEPATH = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                ServerFactory.Initialize(LOGLEVEL.LOG_ALL, BASEPATH);
+                string basePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                ServerFactory.Initialize(LOGLEVEL.LOG_ALL, basePath);
             }
         }
     }
