@@ -30,9 +30,6 @@ namespace Draviria.WebServices.Common
         /// <returns>Encrypted string representing the user's password.</returns>
         public static string EncryptPassword(string clearPassword)
         {
-               // Shared secret
-               string salt = ShareSecretString;
-
                 // Validate parameters
                 if (string.IsNullOrEmpty(clearPassword))
                     throw new ArgumentNullException(WebServiceFaultExceptionHandler.ConstructErrorMessage("Error: Password Required."));
@@ -42,36 +39,36 @@ namespace Draviria.WebServices.Common
                 string cipherPwd = null;
                 // Created outside the try so the finally block can Clear it even when key
                 // derivation or encryption throws.
-                RijndaelManaged rfc2898Encryptor = null;
+                RijndaelManaged rijndael = null;
                 try
                 {
                     // Generate key
-                    Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(salt, _salt);                    
-                    rfc2898Encryptor = new RijndaelManaged();                   
+                    Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(ShareSecretString, _salt);                    
+                    rijndael = new RijndaelManaged();                   
                     // The key is derived with Rfc2898DeriveBytes at its default iteration count,
                     // KeySize/8 bytes long, which is 32 bytes for the default 256-bit Rijndael
                     // key; DecryptPassword must derive it the same way.
-                    rfc2898Encryptor.Key = key.GetBytes(rfc2898Encryptor.KeySize / 8);
+                    rijndael.Key = key.GetBytes(rijndael.KeySize / 8);
                 
                     //  Create a encryptor to perform the stream transform.
-                    ICryptoTransform encryptor = rfc2898Encryptor.CreateEncryptor(rfc2898Encryptor.Key, rfc2898Encryptor.IV);
+                    ICryptoTransform encryptor = rijndael.CreateEncryptor(rijndael.Key, rijndael.IV);
 
                     // Create the streams used for encryption.
                     using (MemoryStream memstream = new MemoryStream())
                     {
                         // prepend the IV
-                        memstream.Write(BitConverter.GetBytes(rfc2898Encryptor.IV.Length), 0, 4);
+                        memstream.Write(BitConverter.GetBytes(rijndael.IV.Length), 0, 4);
                         // Output layout is a 4-byte IV length, then the IV, then the ciphertext,
                         // all Base64 encoded; a fresh random IV means that the same password
                         // encrypts differently each time.
-                        memstream.Write(rfc2898Encryptor.IV, 0, rfc2898Encryptor.IV.Length);
+                        memstream.Write(rijndael.IV, 0, rijndael.IV.Length);
 
                         // Disposing the CryptoStream writes the final padded block, so ToArray
                         // must be called only after both inner usings close; disposing it also
                         // disposes memstream, and ToArray still works after that.
-                        using (CryptoStream csEncrypt = new CryptoStream((Stream)memstream, encryptor, CryptoStreamMode.Write))
+                        using (CryptoStream csEncrypt = new CryptoStream(memstream, encryptor, CryptoStreamMode.Write))
                         {
-                            using (StreamWriter swEncrypt = new StreamWriter((Stream)csEncrypt))
+                            using (StreamWriter swEncrypt = new StreamWriter(csEncrypt))
                             {
                                 //Write all data to the stream.
                                 swEncrypt.Write(clearPassword);
@@ -86,8 +83,8 @@ namespace Draviria.WebServices.Common
                 finally
                 {
                     // Clear releases the key material held by the algorithm object.
-                    if (rfc2898Encryptor != null)
-                        rfc2898Encryptor.Clear();
+                    if (rijndael != null)
+                        rijndael.Clear();
                 }
 
                 // Return the encrypted bytes from the memory stream.
@@ -102,16 +99,13 @@ namespace Draviria.WebServices.Common
         /// <returns></returns>
         public static string DecryptPassword(string cipherPassWd)
         {
-            // Shared secret
-               string salt = ShareSecretString;
-
                // Validate parameters
                if (string.IsNullOrEmpty(cipherPassWd))
                    throw new ArgumentNullException(WebServiceFaultExceptionHandler.ConstructErrorMessage("Password is required"));
 
                // Declare the RijndaelManaged object
                // used to decrypt the data.
-               RijndaelManaged rfc2898Decryptor = null;
+               RijndaelManaged rijndael = null;
 
                // Declare the string used to hold
                // the decrypted text.
@@ -120,28 +114,28 @@ namespace Draviria.WebServices.Common
                try
                {
                    // Generate key
-                   Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(salt, _salt);
+                   Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(ShareSecretString, _salt);
 
                    // Text that is not valid Base64 throws a FormatException here.
                    byte[] cipher = Convert.FromBase64String(cipherPassWd);
 
                    using (MemoryStream memstream = new MemoryStream(cipher))
                    {
-                       rfc2898Decryptor = new RijndaelManaged();
+                       rijndael = new RijndaelManaged();
                        // The key must be derived exactly as in EncryptPassword, or the final block
                        // fails to unpad and a CryptographicException is thrown.
-                       rfc2898Decryptor.Key = key.GetBytes(rfc2898Decryptor.KeySize / 8);
+                       rijndael.Key = key.GetBytes(rijndael.KeySize / 8);
                       
                        // IV is in the stream of encrypted data - retrieve it and apply
-                       rfc2898Decryptor.IV = ReadByteArray(memstream);
+                       rijndael.IV = ReadByteArray(memstream);
 
                        // Create a decrytor to perform the stream transform.
-                       ICryptoTransform decryptor = rfc2898Decryptor.CreateDecryptor(rfc2898Decryptor.Key, rfc2898Decryptor.IV);
+                       ICryptoTransform decryptor = rijndael.CreateDecryptor(rijndael.Key, rijndael.IV);
 
                        // Create the streams used for decryption.                   
                        using (CryptoStream csDecrypt = new CryptoStream(memstream, decryptor, CryptoStreamMode.Read))
                        {
-                           using (StreamReader srDecrypt = new StreamReader((Stream)csDecrypt))
+                           using (StreamReader srDecrypt = new StreamReader(csDecrypt))
                            {
                                // Read the decrypted bytes from the decrypting stream
                                // and place them in a string.
@@ -152,8 +146,8 @@ namespace Draviria.WebServices.Common
                }
                finally
                {
-                   if (rfc2898Decryptor != null)
-                       rfc2898Decryptor.Clear();
+                   if (rijndael != null)
+                       rijndael.Clear();
                }           
 
                return pwd;

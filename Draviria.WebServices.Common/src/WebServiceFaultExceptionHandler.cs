@@ -314,7 +314,7 @@ namespace Draviria.WebServices.Common
                 if(obj is WebServiceFaultException == false)
                 {
                     string msg = LoggerProxy.Instance.WriteError(MessageID.ERR_CastToJSON);
-                    throw new HiException(msg, ((ulong)MessageID.ERR_CastToJSON));
+                    throw new HiException(msg, (ulong)MessageID.ERR_CastToJSON);
                 }
             }
             catch (Exception e)
@@ -326,7 +326,7 @@ namespace Draviria.WebServices.Common
                 LoggerProxy.Instance.WriteExit();
             }
             // Never null here, because the null case threw above.
-            return (obj as WebServiceFaultException);
+            return obj as WebServiceFaultException;
         }
 
         /// <summary>
